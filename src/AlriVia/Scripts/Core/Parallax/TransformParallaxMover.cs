@@ -1,0 +1,76 @@
+using UnityEngine;
+
+namespace AlriVia.Scripts.Core.Parallax
+{
+    /// <summary>
+    /// Moves a world-space Transform in X/Y; Z is always kept so sprite depth ordering is
+    /// unchanged.
+    /// </summary>
+    public class TransformParallaxMover : IParallaxMover
+    {
+        private readonly Transform _transform;
+        private readonly SpriteRenderer _spriteRenderer;
+
+        public TransformParallaxMover(Transform transform)
+        {
+            _transform = transform;
+            _spriteRenderer = transform.GetComponent<SpriteRenderer>();
+        }
+
+        public Vector2 Position
+        {
+            // Returns the world position, so a parented layer's start position is in world space,
+            // not local space.
+            get => _transform.position;
+            set => _transform.position = new Vector3(value.x, value.y, _transform.position.z);
+        }
+
+        public Vector2 Size
+        {
+            get
+            {
+                // Size comes from the full texture, not the sprite rect, so a sprite from an atlas
+                // reports the atlas size. Example: 256 px at 32 ppu gives 8 units.
+                if (_spriteRenderer != null && _spriteRenderer.sprite != null)
+                {
+                    return new Vector2(
+                        _spriteRenderer.sprite.texture.width / _spriteRenderer.sprite.pixelsPerUnit,
+                        _spriteRenderer.sprite.texture.height / _spriteRenderer.sprite.pixelsPerUnit
+                    );
+                }
+                // A layer without a sprite wraps on a one-unit tile.
+                return Vector2.one;
+            }
+        }
+
+        public void SetupInfiniteParallax(ParallaxDirection direction)
+        {
+            if (_spriteRenderer == null) return;
+
+            // Two copies for one axis, eight for both, one per neighbouring tile around the
+            // original.
+            var copyCount = direction switch
+            {
+                ParallaxDirection.Horizontal => 2,
+                ParallaxDirection.Vertical => 2,
+                ParallaxDirection.Both => 8, 
+                _ => 0
+            };
+
+            for (var i = 0; i < copyCount; i++)
+            {
+                var copy = new GameObject($"SpriteCopy_{i}");
+                copy.transform.SetParent(_transform);
+                // Every copy sits at the parent's origin with the same sorting, so all of them
+                // overlap the original.
+                copy.transform.localPosition = Vector3.zero;
+                copy.transform.localScale = Vector3.one;
+
+                var copyRenderer = copy.AddComponent<SpriteRenderer>();
+                copyRenderer.sprite = _spriteRenderer.sprite;
+                copyRenderer.sortingOrder = _spriteRenderer.sortingOrder;
+                copyRenderer.sortingLayerID = _spriteRenderer.sortingLayerID;
+            }
+        }
+    }
+}
