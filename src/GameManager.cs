@@ -151,6 +151,7 @@ public class GameManager : Singleton<GameManager>
 
     public void StartMusic()
     {
+        _backgroundMusic.Play();
     }
 
 

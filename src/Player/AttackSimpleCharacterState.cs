@@ -1,4 +1,3 @@
-using AlriVia.Scripts.Effects;
 using FSM;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using FSM;
-using AlriVia.Scripts.Effects;
 using UnityEngine;
 
 namespace Player

@@ -1,6 +1,4 @@
-using AlriVia.Scripts.Effects;
 using FSM;
-using Sounds;
 using UnityEngine;
 
 namespace Player

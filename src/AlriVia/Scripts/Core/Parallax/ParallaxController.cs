@@ -206,8 +206,7 @@ namespace AlriVia.Scripts.Core.Parallax
         
         private void OnDestroy()
         {
-            // Only children named "ImageCopy_" are removed; copies made by the sprite mover use a
-            // different prefix and stay.
+            // Removes the copies of both movers: "ImageCopy_" (UI) and "SpriteCopy_" (world).
             foreach (var layer in parallaxLayers.Where(layer => layer.infinite && layer.transform != null))
             {
                 // Удаляем все созданные копии
@@ -217,7 +216,7 @@ namespace AlriVia.Scripts.Core.Parallax
                 for (var i = parent.childCount - 1; i >= 0; i--)
                 {
                     var child = parent.GetChild(i);
-                    if (!child.name.StartsWith("ImageCopy_")) continue;
+                    if (!child.name.StartsWith("ImageCopy_") && !child.name.StartsWith("SpriteCopy_")) continue;
                     if (!Application.isPlaying)
                     {
                         // Используем DestroyImmediate только в редакторе

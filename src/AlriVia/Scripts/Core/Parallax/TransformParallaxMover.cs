@@ -48,22 +48,26 @@ namespace AlriVia.Scripts.Core.Parallax
             if (_spriteRenderer == null) return;
 
             // Two copies for one axis, eight for both, one per neighbouring tile around the
-            // original.
-            var copyCount = direction switch
+            // original, in tile units: left and right, below and above, or the eight around.
+            var tiles = direction switch
             {
-                ParallaxDirection.Horizontal => 2,
-                ParallaxDirection.Vertical => 2,
-                ParallaxDirection.Both => 8, 
-                _ => 0
+                ParallaxDirection.Horizontal => new[] { new Vector2(-1, 0), new Vector2(1, 0) },
+                ParallaxDirection.Vertical => new[] { new Vector2(0, -1), new Vector2(0, 1) },
+                ParallaxDirection.Both => new[]
+                {
+                    new Vector2(-1, -1), new Vector2(0, -1), new Vector2(1, -1), new Vector2(-1, 0),
+                    new Vector2(1, 0), new Vector2(-1, 1), new Vector2(0, 1), new Vector2(1, 1)
+                },
+                _ => new Vector2[0]
             };
+            var size = Size;
 
-            for (var i = 0; i < copyCount; i++)
+            for (var i = 0; i < tiles.Length; i++)
             {
                 var copy = new GameObject($"SpriteCopy_{i}");
                 copy.transform.SetParent(_transform);
-                // Every copy sits at the parent's origin with the same sorting, so all of them
-                // overlap the original.
-                copy.transform.localPosition = Vector3.zero;
+                // Each copy sits one Size away on its own tile, with the original's sorting.
+                copy.transform.localPosition = new Vector3(tiles[i].x * size.x, tiles[i].y * size.y, 0f);
                 copy.transform.localScale = Vector3.one;
 
                 var copyRenderer = copy.AddComponent<SpriteRenderer>();

@@ -1,12 +1,11 @@
 using System.Collections;
-using Managers.Camera;
 using TMPro;
 using UnityEngine;
 
 namespace AlriVia.Scripts.Jam.Bubble
 {
     /// <summary>
-    /// Rising text bubble that is meant to turn into a platform at a set height and pop after its
+    /// Rising text bubble that turns into a platform at a set height and pops after its
     /// lifetime.
     /// </summary>
     public class Bubble : MonoBehaviour
@@ -21,7 +20,7 @@ namespace AlriVia.Scripts.Jam.Bubble
         
         /// <summary>
         /// riseSpeed must not be zero, because it is a divisor. Spawning above transformHeight
-        /// gives a negative time, and the wait then ends on the next frame.
+        /// gives a negative time, and the rise then stops after one frame.
         /// </summary>
         public void Initialize(float riseSpeed, float transformHeight, float lifetime, string randomText)
         {
@@ -40,14 +39,13 @@ namespace AlriVia.Scripts.Jam.Bubble
         private IEnumerator BubbleLifecycle(float timeToTransform)
         {
             // Rise phase
+            float risenTime = 0f; // one step per frame until timeToTransform has passed
             while (_isRising)
             {
-                // The translation runs once, then the coroutine waits the whole rise time, so the
-                // bubble moves a single frame's step and does not rise continuously.
                 transform.Translate(Vector3.up * _riseSpeed * Time.deltaTime);
-                yield return new WaitForSeconds(timeToTransform);
-                // Flipping the flag makes the rise loop run exactly once.
-                _isRising = !_isRising;
+                risenTime += Time.deltaTime;
+                _isRising = risenTime < timeToTransform;
+                yield return null;
             }
             
             // Transform phase
@@ -63,6 +61,7 @@ namespace AlriVia.Scripts.Jam.Bubble
         
         private void TransformToPlatform()
         {
+            collider2D.enabled = true;
         }
 
         private void PopPlatform()

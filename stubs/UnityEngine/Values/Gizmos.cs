@@ -1,0 +1,10 @@
+// Part of the stand-in for Unity (not Unity's code): editor drawing, which does nothing outside the editor.
+namespace UnityEngine
+{
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+    }
+}

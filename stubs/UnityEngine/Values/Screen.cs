@@ -1,0 +1,15 @@
+// Part of the stand-in for Unity (not Unity's code): a screen of fixed pixel size, 1920x1080 unless set.
+namespace UnityEngine
+{
+    public static class Screen
+    {
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width;
+            Screen.height = height;
+        }
+    }
+}
