@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using AlriVia.Scripts.Core.SceneLoader;
 using TMPro;
 using UnityEngine;
@@ -6,6 +7,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using Xunit.Abstractions;
 using Loader = AlriVia.Scripts.Core.SceneLoader.SceneLoader;
 using Object = UnityEngine.Object;
 
@@ -15,7 +17,8 @@ namespace Game.Tests
     /// SceneLoader only loads its target scene in Single mode, which would unload the shared level,
     /// so the target "st_next" has a config but no scene asset: the load goes through the fade,
     /// the loading screen and its tip, then SceneManager refuses the scene (null operation) and the
-    /// loader's finally completes it. Progress and the minimum load time need a real Single load.
+    /// loader's finally completes it. Progress and the minimum load time need a real Single load:
+    /// SingleLoadTests, which runs last.
     /// </summary>
     public class SceneTests
     {
@@ -32,7 +35,7 @@ namespace Game.Tests
         }
 
         /// <summary>The one SceneLoader of the process, as the first scene holds it.</summary>
-        static Loader Loader
+        internal static Loader Loader
         {
             get
             {
@@ -129,5 +132,50 @@ namespace Game.Tests
             loader.OnLoadStarted -= count;
             loader.OnLoadCompleted -= count;
         }
+    }
+
+    /// <summary>Unloads every scene but the one it loads, the shared level with them: runs last.</summary>
+    [Collection(LastCollectionOrderer.Last)]
+    public class SingleLoadTests
+    {
+        [Fact]
+        public void SingleLoadReportsProgressWaitsTheMinimumTimeThenReplacesTheLevel()
+        {
+            var loader = SceneTests.Loader;
+            Shared.FreshPlayer();
+            GameObject made = null;
+            Engine.RegisterScene("st_single", () => made = new GameObject("st_single_root"));
+            var config = ScriptableObject.CreateInstance<SceneLoadConfig>();
+            config.sceneName = "st_single";
+            config.showLoadingScreen = false;
+            config.minimumLoadTime = 0.5f;
+            loader.AddSceneConfig(config);
+            var progress = new System.Collections.Generic.List<float>();
+            int completed = 0;
+            loader.OnLoadProgressChanged += progress.Add;
+            loader.OnLoadCompleted += () => completed++;
+
+            var load = loader.LoadSceneAsync("st_single");
+            Engine.Run(0.4f);
+            Assert.Equal(1f, progress[progress.Count - 1]); // raw 0.9 reads as 1
+            Assert.Equal(progress.OrderBy(p => p), progress);
+            Assert.Equal(0, completed); // ready, but the minimum load time holds activation
+            Assert.Null(made);
+            Engine.Run(0.2f);
+            Assert.True(load.IsCompleted);
+            Assert.Equal(1, completed);
+            Assert.True(made != null);
+            Assert.True(Shared.Level.Player == null);
+            Assert.True(loader != null); // kept across loads
+        }
+    }
+
+    /// <summary>Runs the "Last" collection after all the others.</summary>
+    public class LastCollectionOrderer : ITestCollectionOrderer
+    {
+        public const string Last = "Last";
+
+        public System.Collections.Generic.IEnumerable<ITestCollection> OrderTestCollections(System.Collections.Generic.IEnumerable<ITestCollection> collections) =>
+            collections.OrderBy(c => c.DisplayName == Last);
     }
 }

@@ -5,6 +5,7 @@ using Xunit;
 
 // One engine per process: tests step the same frame loop, so they run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Game.Tests.LastCollectionOrderer", "Game.Tests")]
 
 namespace Game.Tests
 {

@@ -7,8 +7,6 @@ namespace UnityEngine
     public enum AnimatorUpdateMode
     {
         Normal = 0,
-        Fixed = 1,
-        UnscaledTime = 2,
     }
 
     public struct AnimatorStateInfo { }
@@ -38,8 +36,6 @@ namespace UnityEngine
         public bool GetBool(int id) => m_Bools.TryGetValue(id, out var value) && value;
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
         public void SetTrigger(int id) => m_Bools[id] = true;
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-        public void ResetTrigger(int id) => m_Bools[id] = false;
     }
 
     // Called by an Animator state in Unity; here the host calls these as the animator would.
@@ -47,6 +43,5 @@ namespace UnityEngine
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 }

@@ -15,9 +15,6 @@ namespace UnityEngine
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-            : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -25,7 +22,6 @@ namespace UnityEngine
     {
         public string menuName { get; set; }
         public string fileName { get; set; }
-        public int order { get; set; }
     }
 
     public abstract class PropertyAttribute : Attribute { }
@@ -62,10 +58,7 @@ namespace UnityEngine
 
 namespace UnityEngine.Serialization
 {
+    // Here for the namespace: scripts have `using UnityEngine.Serialization;` but use no attribute of it.
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class FormerlySerializedAsAttribute : Attribute
-    {
-        public string oldName { get; }
-        public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
-    }
+    public class FormerlySerializedAsAttribute : Attribute { }
 }

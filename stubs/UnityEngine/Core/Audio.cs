@@ -8,30 +8,21 @@ namespace UnityEngine
     {
         Logarithmic = 0,
         Linear = 1,
-        Custom = 2,
     }
 
     public enum FFTWindow
     {
-        Rectangular = 0,
-        Triangle = 1,
-        Hamming = 2,
-        Hanning = 3,
-        Blackman = 4,
         BlackmanHarris = 5,
     }
 
     public sealed class AudioClip : Object
     {
-        private int m_Samples, m_Channels, m_Frequency;
+        private int m_Samples, m_Frequency;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, m_Samples = lengthSamples, m_Channels = channels, m_Frequency = frequency };
+            new AudioClip { name = name, m_Samples = lengthSamples, m_Frequency = frequency };
 
         public float length => m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f;
-        public int samples => m_Samples;
-        public int channels => m_Channels;
-        public int frequency => m_Frequency;
     }
 
     public class AudioSource : Behaviour

@@ -10,7 +10,6 @@ namespace UnityEngine
 
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject.transform;
-        public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
 
         internal override string GetName() => m_GameObject != null ? m_GameObject.name : base.GetName();
         internal override void SetName(string value)
@@ -21,7 +20,6 @@ namespace UnityEngine
 
         public bool CompareTag(string tag) => m_GameObject.CompareTag(tag);
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public bool TryGetComponent<T>(out T component) => m_GameObject.TryGetComponent(out component);
         public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
         public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
@@ -43,8 +41,6 @@ namespace UnityEngine
                 if (m_GameObject != null) Lifecycle.Refresh(this);
             }
         }
-
-        public bool isActiveAndEnabled => m_EnableSent;
 
         internal virtual void EngineEnable() { }
         internal virtual void EngineDisable() { }
@@ -77,14 +73,6 @@ namespace UnityEngine
         {
             if (routine != null && ReferenceEquals(routine.m_Owner, this)) routine.Stop();
         }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in Frame.Coroutines.ToArray())
-                if (ReferenceEquals(c.m_Owner, this) && c.m_Routine == routine) c.Stop();
-        }
-
-        public void StopAllCoroutines() => Frame.StopCoroutines(this);
 
         // Calls the named method (no parameters) after time seconds of game time.
         public void Invoke(string methodName, float time) =>

@@ -18,7 +18,6 @@ namespace UnityEngine
         internal SceneData m_Scene;
         internal bool m_Destroying;
 
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -30,7 +29,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)m_Components[0];
-        public GameObject gameObject => this;
         public string tag { get => m_Tag; set => m_Tag = value; }
         public int layer { get => m_Layer; set => m_Layer = value; }
         public bool activeSelf => m_ActiveSelf;

@@ -26,23 +26,6 @@ namespace UnityEngine.StandIn
 
         // Stand-in host call: the asset Resources.LoadAsync finds under path.
         public static void RegisterResource(string path, Object asset) => Resources.Registered[path] = asset;
-
-        // Stand-in host call: destroys every live object at once (OnDisable, then OnDestroy), drops
-        // their coroutines, invokes, pending destruction, scene loads and posted async work, and starts
-        // again from one empty active scene. Time keeps running.
-        public static void Clear()
-        {
-            Frame.EnsureContext();
-            // Scripts may create objects while being destroyed; a few passes catch those.
-            for (int pass = 0; pass < 10 && GameObject.Live.Count > 0; pass++)
-                foreach (var go in GameObject.Live.ToArray())
-                    if (go.transform.m_Parent == null) Lifecycle.DestroyNow(go);
-            Frame.Coroutines.Clear();
-            Frame.Invokes.Clear();
-            Frame.PendingDestroy.Clear();
-            EngineContext.Instance.Clear();
-            Scenes.Reset();
-        }
     }
 }
 
@@ -115,11 +98,6 @@ namespace UnityEngine
                     Debug.LogException(e);
                 }
             }
-        }
-
-        internal void Clear()
-        {
-            lock (m_Lock) m_Queue.Clear();
         }
     }
 

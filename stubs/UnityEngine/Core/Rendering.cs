@@ -29,7 +29,6 @@ namespace UnityEngine
             new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = pivot, m_PixelsPerUnit = pixelsPerUnit };
 
         public Texture2D texture => m_Texture;
-        public Rect rect => m_Rect;
         public float pixelsPerUnit => m_PixelsPerUnit;
 
         // In the sprite's own units, around its pivot.
@@ -44,17 +43,7 @@ namespace UnityEngine
         }
     }
 
-    public class Shader : Object
-    {
-        public static Shader Find(string name) => new Shader { name = name };
-    }
-
-    public class Material : Object
-    {
-        [SerializeField] internal Shader m_Shader;
-        public Material(Shader shader) { m_Shader = shader; }
-        public Shader shader => m_Shader;
-    }
+    public class Material : Object { }
 
     public class Renderer : Component
     {

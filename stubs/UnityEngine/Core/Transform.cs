@@ -113,7 +113,6 @@ namespace UnityEngine
             set => m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z);
         }
 
-        public Vector2 sizeDelta { get => m_SizeDelta; set => m_SizeDelta = value; }
         public Rect rect => new Rect(-m_SizeDelta.x * 0.5f, -m_SizeDelta.y * 0.5f, m_SizeDelta.x, m_SizeDelta.y);
     }
 }

@@ -9,10 +9,9 @@ namespace UnityEngine
         internal readonly int id = ++_nextId;
 
         [SerializeField] internal bool m_IsTrigger;
-        [SerializeField] internal Vector2 m_Offset;
+        [SerializeField] internal Vector2 m_Offset = Vector2.zero;
 
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
-        public Vector2 offset { get => m_Offset; set => m_Offset = value; }
 
         // The Rigidbody2D on this object or its nearest parent that has one.
         public Rigidbody2D attachedRigidbody
@@ -25,16 +24,6 @@ namespace UnityEngine
                     if (rb != null) return rb;
                 }
                 return null;
-            }
-        }
-
-        public Bounds bounds
-        {
-            get
-            {
-                var box = GetBox();
-                return new Bounds(new Vector3(box.Center.x, box.Center.y, transform.position.z),
-                    new Vector3(box.Max.x - box.Min.x, box.Max.y - box.Min.y, 0f));
             }
         }
 
@@ -84,7 +73,6 @@ namespace UnityEngine
         // A new one is a unit square (Unity fits it to the sprite instead).
         [SerializeField] internal Vector2[] m_Points =
             { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
-        public Vector2[] points { get => (Vector2[])m_Points.Clone(); set => m_Points = value ?? new Vector2[0]; }
 
         internal override Box2 GetBox() => BoxOfLocalPoints(m_Points);
     }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1, Collide = 2 }
+    public enum QueryTriggerInteraction { UseGlobal = 0, Ignore = 1 }
 
     public struct RaycastHit
     {
@@ -21,15 +21,6 @@ namespace UnityEngine
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get => m_IsTrigger; set => m_IsTrigger = value; }
 
-        public Bounds bounds
-        {
-            get
-            {
-                GetBox(out Vector3 min, out Vector3 max);
-                return new Bounds((min + max) * 0.5f, max - min);
-            }
-        }
-
         internal abstract void GetBox(out Vector3 min, out Vector3 max);
         internal abstract bool OverlapsSphere(Vector3 p, float r);
         // Distance along the unit direction d where the ray enters the shape; false when it starts inside
@@ -39,9 +30,8 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        [SerializeField] internal Vector3 m_Center;
+        [SerializeField] internal Vector3 m_Center = Vector3.zero;
         [SerializeField] internal Vector3 m_Size = Vector3.one;
-        public Vector3 center { get => m_Center; set => m_Center = value; }
         public Vector3 size { get => m_Size; set => m_Size = value; }
 
         // Box of the eight corners put through the transform.
@@ -86,10 +76,8 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        [SerializeField] internal Vector3 m_Center;
+        [SerializeField] internal Vector3 m_Center = Vector3.zero;
         [SerializeField] internal float m_Radius = 0.5f;
-        public Vector3 center { get => m_Center; set => m_Center = value; }
-        public float radius { get => m_Radius; set => m_Radius = value; }
 
         private Vector3 WorldCenter => transform.TransformPoint(m_Center);
         private float WorldRadius

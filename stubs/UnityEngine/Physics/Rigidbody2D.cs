@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public RigidbodyType2D bodyType { get => m_BodyType; set => m_BodyType = value; }
         public float gravityScale { get => m_GravityScale; set => m_GravityScale = value; }
-        public float mass { get => m_Mass; set => m_Mass = value; }
         public Vector2 linearVelocity { get => _velocity; set => _velocity = value; }
 
         // Forces only act on Dynamic bodies, as in Unity.

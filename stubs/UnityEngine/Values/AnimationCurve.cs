@@ -42,7 +42,6 @@ namespace UnityEngine
         }
 
         public int length => m_Keys == null ? 0 : m_Keys.Length;
-        public Keyframe this[int index] => m_Keys[index];
 
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {

@@ -1,15 +1,9 @@
-// Part of the stand-in for Unity (not Unity's code): a screen of fixed pixel size, 1920x1080 unless set.
+// Part of the stand-in for Unity (not Unity's code): a screen of fixed pixel size, 1920x1080.
 namespace UnityEngine
 {
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
+        public static int width { get; } = 1920;
+        public static int height { get; } = 1080;
     }
 }

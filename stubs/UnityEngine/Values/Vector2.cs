@@ -19,12 +19,6 @@ namespace UnityEngine
         public static Vector2 left => new Vector2(-1f, 0f);
         public static Vector2 right => new Vector2(1f, 0f);
 
-        public float this[int index]
-        {
-            get => index == 0 ? x : index == 1 ? y : throw new IndexOutOfRangeException("Invalid Vector2 index!");
-            set { if (index == 0) x = value; else if (index == 1) y = value; else throw new IndexOutOfRangeException("Invalid Vector2 index!"); }
-        }
-
         public float sqrMagnitude => x * x + y * y;
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
 
@@ -39,54 +33,17 @@ namespace UnityEngine
             if (m > 1e-5f) { x /= m; y /= m; } else { x = 0f; y = 0f; }
         }
 
-        public void Set(float newX, float newY) { x = newX; y = newY; }
-
-        public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-        public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) => new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
-        public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
-        public static Vector2 Min(Vector2 a, Vector2 b) => new Vector2(Math.Min(a.x, b.x), Math.Min(a.y, b.y));
-        public static Vector2 Max(Vector2 a, Vector2 b) => new Vector2(Math.Max(a.x, b.x), Math.Max(a.y, b.y));
-        public static Vector2 Perpendicular(Vector2 v) => new Vector2(-v.y, v.x);
-        public static Vector2 Reflect(Vector2 direction, Vector2 normal) => direction - 2f * Dot(direction, normal) * normal;
-
-        public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
+        public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
         {
-            Vector2 d = target - current;
-            float dist = d.magnitude;
-            if (dist <= maxDistanceDelta || dist == 0f) return target;
-            return current + d / dist * maxDistanceDelta;
-        }
-
-        public static Vector2 ClampMagnitude(Vector2 v, float maxLength)
-        {
-            float sq = v.sqrMagnitude;
-            if (sq > maxLength * maxLength) return v / (float)Math.Sqrt(sq) * maxLength;
-            return v;
-        }
-
-        // Unsigned angle in degrees (0..180).
-        public static float Angle(Vector2 from, Vector2 to)
-        {
-            float denom = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
-            if (denom < 1e-15f) return 0f;
-            return (float)Math.Acos(Mathf.Clamp(Dot(from, to) / denom, -1f, 1f)) * Mathf.Rad2Deg;
-        }
-
-        public static float SignedAngle(Vector2 from, Vector2 to)
-        {
-            float sign = from.x * to.y - from.y * to.x >= 0f ? 1f : -1f;
-            return Angle(from, to) * sign;
+            t = Mathf.Clamp01(t);
+            return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
         }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-        public static Vector2 operator *(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
-        public static Vector2 operator /(Vector2 a, Vector2 b) => new Vector2(a.x / b.x, a.y / b.y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
         public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
 
         // Approximate equality, as in Unity.

@@ -13,12 +13,10 @@ namespace Unity.Cinemachine
         // Stand-in host call.
         public int ImpulseCount { get; private set; }
 
-        public void GenerateImpulse() => GenerateImpulseWithVelocity(DefaultVelocity);
-        public void GenerateImpulse(float force) => GenerateImpulseWithForce(force);
-        public void GenerateImpulse(Vector3 velocity) => GenerateImpulseWithVelocity(velocity);
-        public void GenerateImpulseWithForce(float force) => GenerateImpulseWithVelocity(DefaultVelocity * force);
+        public void GenerateImpulse() => GenerateImpulse(DefaultVelocity);
+        public void GenerateImpulse(float force) => GenerateImpulse(DefaultVelocity * force);
 
-        public void GenerateImpulseWithVelocity(Vector3 velocity)
+        public void GenerateImpulse(Vector3 velocity)
         {
             LastImpulse = velocity;
             ImpulseCount++;

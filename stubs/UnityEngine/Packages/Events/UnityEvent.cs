@@ -23,11 +23,6 @@ namespace UnityEngine.Events
             Listeners.Add(call);
         }
 
-        // Removes every registration of the same target and method.
-        protected void RemoveCall(Delegate call) => Listeners.RemoveAll(d => d.Equals(call));
-
-        public void RemoveAllListeners() => Listeners.Clear();
-
         // A snapshot: listeners added or removed while invoking take effect on the next Invoke.
         protected Delegate[] Calls() => Listeners.ToArray();
     }
@@ -36,7 +31,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => AddCall(call);
-        public void RemoveListener(UnityAction call) => RemoveCall(call);
         public void Invoke()
         {
             foreach (var d in Calls()) ((UnityAction)d)();
@@ -47,7 +41,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0> call) => RemoveCall(call);
         public void Invoke(T0 arg0)
         {
             foreach (var d in Calls()) ((UnityAction<T0>)d)(arg0);
@@ -58,7 +51,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => AddCall(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => RemoveCall(call);
         public void Invoke(T0 arg0, T1 arg1)
         {
             foreach (var d in Calls()) ((UnityAction<T0, T1>)d)(arg0, arg1);

@@ -42,17 +42,6 @@ namespace UnityEngine.StandIn
         // Stand-in host call: a stick's value; Vector2.zero is its rest.
         public static void SetActionValue(string mapSlashAction, Vector2 value) => SetControl(mapSlashAction, value);
 
-        // Stand-in host call: every key, button, axis and action control back at rest, without any
-        // callback; assets created before are forgotten.
-        public static void Reset()
-        {
-            Input.Held.Clear();
-            Input.DownFrame.Clear();
-            Input.Axes.Clear();
-            s_ActionValues.Clear();
-            s_Assets.Clear();
-        }
-
         internal static void Register(InputActionAsset asset) => s_Assets.Add(asset);
 
         internal static object ControlValue(string path) => s_ActionValues.TryGetValue(path, out var v) ? v : null;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Pool
 {
-    public class ObjectPool<T> : IDisposable where T : class
+    public class ObjectPool<T> where T : class
     {
         readonly List<T> m_Inactive;
         readonly Func<T> m_CreateFunc;
@@ -79,7 +79,5 @@ namespace UnityEngine.Pool
             m_Inactive.Clear();
             CountAll = 0;
         }
-
-        public void Dispose() => Clear();
     }
 }

@@ -4,9 +4,9 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class GridLayoutGroup : MonoBehaviour
     {
-        public enum Corner { UpperLeft, UpperRight, LowerLeft, LowerRight }
+        public enum Corner { UpperLeft }
         public enum Axis { Horizontal, Vertical }
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
+        public enum Constraint { Flexible }
 
         [SerializeField] Corner m_StartCorner;
         [SerializeField] Axis m_StartAxis;

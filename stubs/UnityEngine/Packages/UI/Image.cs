@@ -4,7 +4,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Image : MonoBehaviour
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
+        public enum Type { Simple }
 
         [SerializeField] Sprite m_Sprite;
         [SerializeField] Type m_Type;

@@ -28,9 +28,7 @@ namespace UnityEngine.InputSystem
         }
 
         public string name => m_Name;
-        public InputActionType type => m_Type;
         public string expectedControlType { get; set; }
-        public InputActionMap actionMap => m_Map;
         public InputActionPhase phase { get; private set; } = InputActionPhase.Disabled;
         public bool enabled => phase != InputActionPhase.Disabled;
 
@@ -57,8 +55,6 @@ namespace UnityEngine.InputSystem
             phase = InputActionPhase.Disabled;
             m_Value = null;
         }
-
-        public TValue ReadValue<TValue>() where TValue : struct => Convert<TValue>(m_Value);
 
         internal void OnControlChanged(object value)
         {
@@ -120,7 +116,6 @@ namespace UnityEngine.InputSystem
                 m_Value = value;
             }
 
-            public InputAction action => m_Action;
             public InputActionPhase phase { get; }
 
             public TValue ReadValue<TValue>() where TValue : struct =>

@@ -15,10 +15,6 @@ namespace UnityEngine.InputSystem
             StandIn.InputDevice.Register(this);
         }
 
-        public IReadOnlyList<InputActionMap> actionMaps => m_Maps;
-
-        public bool enabled => m_Maps.Exists(m => m.enabled);
-
         public InputActionMap FindActionMap(string nameOrId, bool throwIfNotFound = false)
         {
             var found = m_Maps.Find(m => string.Equals(m.name, nameOrId, StringComparison.OrdinalIgnoreCase));

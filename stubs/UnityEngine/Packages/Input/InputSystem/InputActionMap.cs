@@ -16,7 +16,6 @@ namespace UnityEngine.InputSystem
 
         public string name { get; }
         public InputActionAsset asset { get; }
-        public IReadOnlyList<InputAction> actions => m_Actions;
 
         // True when any of its actions is enabled.
         public bool enabled => m_Actions.Exists(a => a.enabled);
