@@ -19,7 +19,7 @@ public class GiantWeakSpot : MonoBehaviour
     {
         if(collision.TryGetComponent<GroundChecker>(out GroundChecker groundChecker))
         {
-            groundChecker.GetComponentInParent<Player.Player>().TryTakeDamage(0, force);
+            groundChecker.GetComponentInParent<Player.Player>().KnockBack(force.x, force.y);
 
             enemyOwner.TryTakeDamage(10000, Vector2.zero);
             Debug.Log("sono saltato");

@@ -319,10 +319,10 @@ namespace Game.Tests
             });
             var sound = door.GetComponent<AudioSource>();
             Engine.Step();
-            who.StartInteraction(door);
+            Press();
             Assert.True(sound.clip == locked && sound.isPlaying);
             who.GetComponent<TestInventory>().Items.Add("key");
-            who.StartInteraction(door); // unlocks only
+            Press(); // unlocks only
             Engine.Run(0.5f);
             Assert.Same(door, who.Target);
             Assert.True(door.transform.rotation == Quaternion.identity);
@@ -352,7 +352,13 @@ namespace Game.Tests
             Press();
             Assert.Equal(new[] { "gem" }, inventory.Items);
             Assert.True(coin != null);
-            Clean(who, coin);
+            inventory.Capacity = 2;
+            Engine.Run(0.5f);
+            Press();
+            Engine.Step();
+            Assert.Equal(new[] { "gem", "coin" }, inventory.Items);
+            Assert.True(coin == null);
+            Clean(who);
         }
     }
 }

@@ -315,6 +315,7 @@ namespace Game.Tests
                 p.transform.position = level.SpawnPoint.position;
             };
 
+            Shared.Wait(3f); // past rechargeTime since the last lost charge
             touch();
             Assert.Equal(2, heard.FirstOrDefault());
             Assert.Equal(ECharacterState.Knockback, PlayerDrive.State);
@@ -324,6 +325,7 @@ namespace Game.Tests
             touch();
             Assert.Equal(1, heard.Count(h => h == 2));
             Shared.Wait(0.6f);
+            Assert.Equal(2, power.CurrentHealth); // the hit restarted the recharge wait
 
             // At 0 charges, one more touch: health -1, respawn with +4 and the camera retargeted.
             power.ModifyHealth(-3);

@@ -167,6 +167,13 @@ namespace Game.Tests
             Assert.True(made != null);
             Assert.True(Shared.Level.Player == null);
             Assert.True(loader != null); // kept across loads
+
+            // With the loading screen, which the Single load closes: the fade is lifted again.
+            config.showLoadingScreen = true;
+            load = loader.LoadSceneAsync("st_single");
+            Engine.Run(4f);
+            Assert.Equal(System.Threading.Tasks.TaskStatus.RanToCompletion, load.Status);
+            Assert.False(Level.Get<CanvasGroup>(loader, "fadeCanvasGroup").gameObject.activeSelf);
         }
     }
 

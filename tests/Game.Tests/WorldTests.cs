@@ -94,9 +94,11 @@ namespace Game.Tests
             Assert.Equal(3, owner.CurrentHealth);
 
             stray.SetActive(false);
-            Rig.Place(1200f, 0.9f); // feet above the spot, falling onto it
-            Shared.Wait(0.3f);
-            Assert.False(owner.IsAlive);
+            var player = Rig.Place(1200f, 0.9f); // feet above the spot, falling onto it
+            Assert.True(PlayerDrive.Until(() => !owner.IsAlive, 0.3f));
+            PlayerDrive.Frame();
+            Assert.Equal(FSM.ECharacterState.Knockback, PlayerDrive.State);
+            Assert.True(player.Velocity.y > 5f, "bounced up by the force");
             Assert.Equal(0, owner.CurrentHealth);
             Assert.Equal(1, deaths);
 

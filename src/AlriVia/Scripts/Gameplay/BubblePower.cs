@@ -82,8 +82,8 @@ namespace AlriVia.Scripts.Gameplay
             
             if (CurrentHealth < maxBubbleLives)
             {
-                // Shots also reset lastRechargeTime, so each shot restarts the wait. With
-                // rechargeTime 5 and a shot at t=10, charges return at 15, then 20.
+                // A lost charge (a shot or a hit) resets lastRechargeTime, as a recharge does, so each
+                // restarts the wait. With rechargeTime 5 and a shot at t=10, charges return at 15, then 20.
                 if (Time.time - lastRechargeTime >= rechargeTime)
                 {
                     RechargeBubbleLive();
@@ -129,7 +129,6 @@ namespace AlriVia.Scripts.Gameplay
             bubble.StartBubbleMovement();
             
             ModifyHealth(-1);
-            lastRechargeTime = Time.time;
         }
 
         public void ReleaseBubble(Bubble bubble)
@@ -153,6 +152,10 @@ namespace AlriVia.Scripts.Gameplay
             // from 0 to -1 fires no event. ShootBubble never gets below 0 because it refuses to
             // fire at 0.
             CurrentHealth = Mathf.Clamp(CurrentHealth + amount, -1, maxBubbleLives);
+            if (amount < 0)
+            {
+                lastRechargeTime = Time.time;
+            }
             if (CurrentHealth >= 0)
             {
                 OnHealthChanged?.Invoke(CurrentHealth);

@@ -109,10 +109,9 @@ namespace AlriVia.Scripts.Core.SceneLoader {
                     await Task.Yield();
                 }
 
-                // Unload loading screen if it was shown
+                // The Single load has already closed the loading screen; only the fade is left
                 if (config.showLoadingScreen)
                 {
-                    await UnloadLoadingScreen();
                     await FadeIn(config.fadeSpeed);
                 }
             }

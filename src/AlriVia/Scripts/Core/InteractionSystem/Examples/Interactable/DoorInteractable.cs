@@ -26,9 +26,6 @@ namespace AlriVia.Scripts.Core.InteractionSystem.Examples.Interactable
             // The open pose is computed once from the rotation in Awake. Later changes to
             // openAngle have no effect.
             _openRotation = _closedRotation * Quaternion.Euler(0, openAngle, 0);
-
-            // Add custom validator for keyed doors
-            AddValidator(new CustomValidator((interactor, interactable) => !isLocked));
         }
 
         private void Update()

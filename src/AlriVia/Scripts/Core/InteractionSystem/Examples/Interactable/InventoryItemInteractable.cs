@@ -31,6 +31,7 @@ namespace AlriVia.Scripts.Core.InteractionSystem.Examples.Interactable
                 return InteractionResult.Succeeded($"Picked up {quantity} {itemId}");
             }
 
+            ActiveInteractors.Remove(interactor);
             return InteractionResult.Failed("Inventory is full");
         }
     }
