@@ -27,11 +27,11 @@ namespace Game.Tests
             return controller;
         }
 
-        /// <summary>A world layer: a 4 x 2 unit sprite.</summary>
+        /// <summary>A world layer: a 4 x 2 unit sprite, one part of a bigger texture.</summary>
         static Transform Layer(Parallax controller, GameObject root, Vector3 at, ParallaxDirection direction, float speed, bool infinite = false)
         {
             var go = Level.Child("Layer", root.transform, at);
-            go.AddComponent<SpriteRenderer>().sprite = Rig.Tile(64, 32);
+            go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(128, 64), new Rect(64f, 0f, 64f, 32f), new Vector2(0.5f, 0.5f), 16f);
             controller.parallaxLayers.Add(new ParallaxLayer<IParallaxMover> { transform = go.transform, speedMultiplier = speed, direction = direction, infinite = infinite });
             return go.transform;
         }
@@ -162,6 +162,8 @@ namespace Game.Tests
             Engine.Step();
             Near(100f - 54f, rect.anchoredPosition.x);
             Near(50f, rect.anchoredPosition.y);
+            // The infinite one fell 108 behind its start and wraps within one 100 pixel tile of it.
+            Near(-8f, ((RectTransform)tiled.transform).anchoredPosition.x, 0.01f);
 
             Object.Destroy(controller.gameObject);
             Engine.Step(2);

@@ -19,16 +19,15 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        private Texture2D m_Texture;
         private Rect m_Rect;
         private Vector2 m_Pivot;
         private float m_PixelsPerUnit;
 
         // pivot is normalized: (0.5, 0.5) is the centre of rect.
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = pivot, m_PixelsPerUnit = pixelsPerUnit };
+            new Sprite { m_Rect = rect, m_Pivot = pivot, m_PixelsPerUnit = pixelsPerUnit };
 
-        public Texture2D texture => m_Texture;
+        public Rect rect => m_Rect;
         public float pixelsPerUnit => m_PixelsPerUnit;
 
         // In the sprite's own units, around its pivot.

@@ -145,10 +145,10 @@ namespace AlriVia.Scripts.Core.InteractionSystem
             Gizmos.DrawWireSphere(transform.position, config.interactionRadius);
 
             // Draw line of sight check
-            if (!config.requireLineOfSight) return;
+            // Camera.main is null when no camera is tagged MainCamera.
+            if (!config.requireLineOfSight || Camera.main == null) return;
 
             Gizmos.color = Color.red;
-            // Camera.main is null when no camera is tagged MainCamera, and this line then throws.
             Gizmos.DrawLine(transform.position, Camera.main.transform.position);
         }
     }

@@ -136,9 +136,9 @@ namespace AlriVia.Scripts.Core.Parallax
                 // Применяем бесконечный параллакс, если включено
                 if (layer.infinite)
                 {
-                    // Wrapping is measured against the world camera position even in UI mode,
-                    // where positions are screen-space.
-                    var cameraPosition = mainCamera.transform.position;
+                    // Wrapping is measured against the world camera position; in UI mode the
+                    // screen does not move over the canvas, so against the layer's start position.
+                    var cameraPosition = isUI ? (Vector3)layer.startPosition : mainCamera.transform.position;
                     var spriteSize = layer.mover.Size;
 
                     switch (layer.direction)

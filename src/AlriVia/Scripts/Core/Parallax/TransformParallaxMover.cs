@@ -29,13 +29,13 @@ namespace AlriVia.Scripts.Core.Parallax
         {
             get
             {
-                // Size comes from the full texture, not the sprite rect, so a sprite from an atlas
-                // reports the atlas size. Example: 256 px at 32 ppu gives 8 units.
+                // Size comes from the sprite rect, so a sprite from an atlas reports its own part.
+                // Example: 256 px at 32 ppu gives 8 units.
                 if (_spriteRenderer != null && _spriteRenderer.sprite != null)
                 {
                     return new Vector2(
-                        _spriteRenderer.sprite.texture.width / _spriteRenderer.sprite.pixelsPerUnit,
-                        _spriteRenderer.sprite.texture.height / _spriteRenderer.sprite.pixelsPerUnit
+                        _spriteRenderer.sprite.rect.width / _spriteRenderer.sprite.pixelsPerUnit,
+                        _spriteRenderer.sprite.rect.height / _spriteRenderer.sprite.pixelsPerUnit
                     );
                 }
                 // A layer without a sprite wraps on a one-unit tile.

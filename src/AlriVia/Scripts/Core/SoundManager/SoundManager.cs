@@ -144,7 +144,9 @@ private AudioSource GetAudioSource(int priority = 0, bool isMusic = false)
 /// </summary>
 private void ReturnToPool(AudioSource source)
 {
-    if (source == null) return;
+    // A source that is no longer active is already in the pool: a second return (two fades, or
+    // a fade and StopAllSounds) would queue it twice.
+    if (source == null || !_activeSources.Contains(source)) return;
     
     source.Stop();
     source.clip = null;
@@ -189,6 +191,8 @@ private void ReturnToPool(AudioSource source)
     source.volume = volume * soundData.volume * 
                     Instance._categoryVolumes.GetValueOrDefault(soundData.category, 1f);
     source.pitch = pitch;
+    Instance._sourcePriorities[source].Category = soundData.category;
+    Instance._sourcePriorities[source].BaseVolume = volume * soundData.volume;
 
     if (position.HasValue)
     {
@@ -275,6 +279,11 @@ private void ReturnToPool(AudioSource source)
             public float Distance { get; set; }
             public float Volume { get; set; }
             public bool IsMusic { get; set; }
+            public string Category { get; set; }
+            /// <summary>
+            /// The call's volume times the entry's, before the category and occlusion.
+            /// </summary>
+            public float BaseVolume { get; set; }
         }
         /// <summary>
         /// Iterates a copy, since sources can go back to the pool and leave _activeSources during
@@ -322,18 +331,21 @@ private void ReturnToPool(AudioSource source)
                 Vector3 direction = (sourcePos - listenerPos).normalized;
                 float distance = Vector3.Distance(listenerPos, sourcePos);
 
+                // v is the unmuffled volume (base × category), so it comes back once nothing blocks it.
+                var info = _sourcePriorities[source];
+                float targetVolume = info.BaseVolume * _categoryVolumes.GetValueOrDefault(info.Category, 1f);
                 if (Physics.Raycast(listenerPos, direction, out RaycastHit hit, distance, occlusionMask))
                 {
                     // A blocker near the listener muffles most. Example: hit at 2 of 10 gives 0.8,
                     // target = lerp(v, 0.2v, 0.8) = 0.36v with maxOcclusionEffect 0.8, reached
                     // gradually at deltaTime×5 per frame.
                     float occlusionAmount = 1 - (hit.distance / distance);
-                    float targetVolume = Mathf.Lerp(
-                        source.volume, 
-                        source.volume * (1 - maxOcclusionEffect), 
+                    targetVolume = Mathf.Lerp(
+                        targetVolume, 
+                        targetVolume * (1 - maxOcclusionEffect), 
                         occlusionAmount);
-                    source.volume = Mathf.Lerp(source.volume, targetVolume, Time.deltaTime * 5f);
                 }
+                source.volume = Mathf.Lerp(source.volume, targetVolume, Time.deltaTime * 5f);
             }
         }
         
@@ -492,12 +504,11 @@ private void ReturnToPool(AudioSource source)
             // Update volumes of currently playing sounds in this category
             foreach (var source in Instance._activeSources)
             {
-                var soundType = (SoundType)Array.FindIndex(Instance.soundDatabase.sounds, 
-                    s => s.mixer == source.outputAudioMixerGroup);
+                var info = Instance._sourcePriorities[source];
                 
-                if (Instance.soundDatabase.sounds[(int)soundType].category == category)
+                if (info.Category == category)
                 {
-                    source.volume *= volume;
+                    source.volume = info.BaseVolume * Instance._categoryVolumes[category];
                 }
             }
         }
