@@ -54,6 +54,12 @@ public class GameManager : Singleton<GameManager>
         EnablePlayerMovement(isTutorialLevel);
     }
 
+    private void OnDestroy()
+    {
+        // The actions would otherwise stay on and call into this destroyed manager.
+        _inputSystem.Disable();
+    }
+
 
     private void Escer_performed(InputAction.CallbackContext obj)
     {

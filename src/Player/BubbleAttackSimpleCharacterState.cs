@@ -66,6 +66,8 @@ internal class BubbleAttackSimpleCharacterState : State
                 _Owner.StateMachine.SetState(FSM.ECharacterState.Falling);
                 return;
             }
+            // Grounded with only vertical input held: Idle picks the next state.
+            _Owner.StateMachine.SetState(ECharacterState.Idle);
         }
     }
 

@@ -62,6 +62,8 @@ public class BubbleAttackSpecialCharacterState : State
                 _Owner.StateMachine.SetState(FSM.ECharacterState.Falling);
                 return;
             }
+            // Grounded with only vertical input held: Idle picks the next state.
+            _Owner.StateMachine.SetState(ECharacterState.Idle);
         }
     }
 

@@ -55,8 +55,8 @@ public class DashingCharacterState : State
     {
        _currentTime += Time.deltaTime;
 
-        // If there is vertical input, or diagonal input while grounded, no branch matches and the
-        // dash state keeps running past its time until the input changes.
+        // On the ground with vertical or diagonal input no branch below matches, so the dash ends in
+        // Idle, which picks the next state from there.
         if(_currentTime >= _dashTime)
         {
             if(_Owner.Direction == Vector2.zero)
@@ -76,7 +76,7 @@ public class DashingCharacterState : State
                 return;
             }
 
-            
+            _Owner.StateMachine.SetState(ECharacterState.Idle);
         }
     }
 }

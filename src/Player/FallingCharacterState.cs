@@ -58,18 +58,16 @@ public class FallingCharacterState : State
             _Owner.StateMachine.SetState(ECharacterState.Landing);
             return; 
         } 
-        else if(!_Owner.PlayerFlagsSettings.JumpAvailable)
+        else if(_Owner.PlayerFlagsSettings.JumpAvailable)
         {
-            return;
-        }
-        
-        _timePassed += Time.deltaTime;
+            _timePassed += Time.deltaTime;
 
-        // Example: with a coyote time of 0.15, the jump is removed on the first frame after 0.15
-        // seconds of falling.
-        if(_timePassed >= _coyote)
-        {
-            _Owner.PlayerFlagsSettings.JumpAvailable = false;
+            // Example: with a coyote time of 0.15, the jump is removed on the first frame after 0.15
+            // seconds of falling.
+            if(_timePassed >= _coyote)
+            {
+                _Owner.PlayerFlagsSettings.JumpAvailable = false;
+            }
         }
 
         if(_Owner.PlayerFlagsSettings.AttackSimpleRequest) 

@@ -61,6 +61,8 @@ public class KnockbackPlayerState : State
                 _owner.StateMachine.SetState(FSM.ECharacterState.Falling);
                 return;
             }
+            // Grounded with input held but no horizontal speed: Idle picks the next state.
+            _owner.StateMachine.SetState(ECharacterState.Idle);
        }
     }
 }

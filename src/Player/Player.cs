@@ -144,6 +144,7 @@ namespace Player
             StateMachine.RegisterState(ECharacterState.Walking, new WalkingCharacterState(this));
             StateMachine.RegisterState(ECharacterState.LoadJump, new LoadJumpCharacterState(this));
             StateMachine.RegisterState(ECharacterState.Jumping, new JumpingCharacterState(this));
+            StateMachine.RegisterState(ECharacterState.DoubleJump, new JumpingCharacterState(this));
             // Coyote windows are handed over once here, so changing them in the inspector at
             // runtime has no effect until the next Awake.
             StateMachine.RegisterState(ECharacterState.Falling, new FallingCharacterState(this, jumpingSettings.CoyoteTimeFalling, jumpingSettings.CoyoteTimeDoubleJump));
@@ -304,14 +305,14 @@ namespace Player
         }
 
         /// <summary>
-        /// Only positive X speeds at or above the threshold get the instant ReducerVelocity cut;
-        /// leftward speed only goes through the lerp.
+        /// X speeds at or above the threshold either way get the instant ReducerVelocity cut, then
+        /// the lerp.
         /// </summary>
         public void HorizontalDeceleration()
         {
             if (_rigidbody.linearVelocity.magnitude == 0)
                 return;
-            if (_rigidbody.linearVelocity.x >= horizontalMovementSettings.ReduceTooMuchVelocityDelta)
+            if (Math.Abs(_rigidbody.linearVelocity.x) >= horizontalMovementSettings.ReduceTooMuchVelocityDelta)
             {
                 _rigidbody.linearVelocity = new Vector2(_rigidbody.linearVelocity.x * horizontalMovementSettings.ReducerVelocity, _rigidbody.linearVelocity.y);
             }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using AlriVia.Scripts.Core.ObjectPool;
 using AlriVia.Scripts.Jam.Damageable;
 using AlriVia.Scripts.Jam.Enemy;
@@ -195,13 +196,14 @@ namespace Game.Tests
             chase.bOOMbOOM();
             Assert.False(health.IsAlive);
             chase.SpawnVfx();
-            var vfx = Level.Get<GameObject>(chase, "esplosionVfx");
-            Assert.NotSame(boom, vfx);
+            var vfx = PlayerDrive.Objects("Boom(Clone)").Single();
             Assert.True(vfx.activeInHierarchy);
             Assert.Equal(chase.transform.position, vfx.transform.position);
             Assert.Equal(new Vector3(2f, 2f, 2f), vfx.transform.localScale);
             Engine.Run(3.05f);
             Assert.True(vfx == null);
+            chase.SpawnVfx(); // from the prefab again
+            Assert.Equal(new Vector3(2f, 2f, 2f), PlayerDrive.Objects("Boom(Clone)").Single().transform.localScale);
             Object.DestroyImmediate(root);
             Rig.Home();
         }

@@ -33,6 +33,16 @@ namespace Game.Tests
             Assert.Equal(ECharacterState.LoadJump, PlayerDrive.State);
             InputDevice.ReleaseAction("Player/Jump");
             Shared.Wait(1.5f);
+
+            // A destroyed manager's actions go off with it.
+            var other = new GameObject("GameManager 2").AddComponent<GameManager>();
+            Engine.Step(); // its Start
+            other.EnablePlayerMovement(true);
+            var actions = Level.Get<InputSystem>(other, "_inputSystem").Player;
+            Assert.True(actions.Jump.enabled);
+            UnityEngine.Object.Destroy(other.gameObject);
+            Engine.Step();
+            Assert.False(actions.Jump.enabled);
         }
 
         [Fact]

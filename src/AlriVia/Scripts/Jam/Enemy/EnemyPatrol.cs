@@ -170,12 +170,10 @@ namespace AlriVia.Scripts.Jam.Enemy
 
         public void SpawnVfx()
         {
-            // This overwrites the prefab reference with the spawned instance, so a second call
-            // clones the previous instance, which may already be destroyed.
-            esplosionVfx = Instantiate(esplosionVfx);
-            esplosionVfx.transform.position = transform.position;
-            esplosionVfx.transform.localScale *= 2;
-            Destroy(esplosionVfx,3.0f);
+            var vfx = Instantiate(esplosionVfx);
+            vfx.transform.position = transform.position;
+            vfx.transform.localScale *= 2;
+            Destroy(vfx,3.0f);
         }
         
         private void StartRotation(float targetAngle)
