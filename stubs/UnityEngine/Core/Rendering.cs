@@ -1,20 +1,10 @@
 // Part of the stand-in for Unity (not Unity's code): textures, sprites and renderers without pixels.
 namespace UnityEngine
 {
-    public class Texture : Object
+    // Holds no pixels; a sprite's size comes from its rect.
+    public class Texture2D : Object
     {
-        internal int m_Width, m_Height;
-        public int width => m_Width;
-        public int height => m_Height;
-    }
-
-    public class Texture2D : Texture
-    {
-        public Texture2D(int width, int height)
-        {
-            m_Width = width;
-            m_Height = height;
-        }
+        public Texture2D(int width, int height) { }
     }
 
     public class Sprite : Object
