@@ -36,7 +36,6 @@ namespace AlriVia.Scripts.Core.SoundManager {
             _activeSources = new List<AudioSource>();
             _categoryVolumes = new Dictionary<string, float>();
             
-            // Initialize new systems
             _priorityQueue = new PriorityQueue<AudioSource>();
             _sourcePriorities = new Dictionary<AudioSource, SoundPriorityInfo>();
             _clipCache = new Dictionary<string, AudioClip>();
@@ -253,12 +252,9 @@ private void ReturnToPool(AudioSource source)
         [SerializeField, Tooltip("Layer mask for sound occlusion")]
         private LayerMask occlusionMask;
 
-        // New fields for priority system
         private PriorityQueue<AudioSource> _priorityQueue;
         private Dictionary<AudioSource, SoundPriorityInfo> _sourcePriorities;
         
-        // New fields for caching
-
         private Dictionary<string, AudioClip> _clipCache;
         /// <summary>
         /// The number of cached clips at which one entry is evicted before the next load.
