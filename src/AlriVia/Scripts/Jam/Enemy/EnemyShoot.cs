@@ -64,7 +64,7 @@ namespace AlriVia.Scripts.Jam.Enemy
                 {
                     // The aim direction is taken at the moment of firing, so bullets do not home
                     // in on the player.
-                    var dir = (Vector2)(_cachedPlayerTransform.position-bulletSpawnPoint.position).normalized;
+                    Vector2 dir = (_cachedPlayerTransform.position-bulletSpawnPoint.position).normalized;
                     br.linearVelocity = dir * bulletSpeed;
                 }
                 // The first shot fires immediately on entry and later shots follow every
