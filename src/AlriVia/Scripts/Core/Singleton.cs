@@ -1,5 +1,6 @@
 using System;
 using System.Reflection.Emit;
+using System.Threading;
 using UnityEngine;
 
 namespace AlriVia.Scripts.Core
@@ -12,7 +13,8 @@ namespace AlriVia.Scripts.Core
     {
         /// <summary>
         /// Lazy caches the first result for the life of the static field, so a destroyed instance
-        /// is never replaced later.
+        /// is never replaced later. PublicationOnly lets the Awake of an instance that the factory
+        /// adds read Value and find that instance, where the default mode would throw.
         /// </summary>
         private static readonly Lazy<T> LazyInstance = new Lazy<T>(() =>
         {
@@ -24,7 +26,7 @@ namespace AlriVia.Scripts.Core
             var go = new GameObject($"{typeof(T).Name} (Singleton)");
             instance = go.AddComponent<T>();
             return instance;
-        });
+        }, LazyThreadSafetyMode.PublicationOnly);
 
         public static T Instance
         {
